@@ -112,7 +112,7 @@ public class triggerBackgroundChange : MonoBehaviour
         if (start == -1)
             start = Time.time;
 
-        current += Time.time - start;
+        current = Time.time - start;
 
         // rem and perc always sum to 1. For example, current 1.5 of 3 gives 0.5 and 0.5.
         float rem = (duration - current) / duration;
