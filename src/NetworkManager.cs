@@ -67,15 +67,15 @@ public class NetworkManager : MonoBehaviour
         // Each call builds a new socket, and Restart calls this again, so the old socket is only
         // replaced, never closed here.
         socket = new WebSocket(serverAddress);
-        
-        // Handlers are attached after the connect starts, so they can only catch events raised
-        // after this point.
-        socket.ConnectAsync();
 
         //attach events
         socket.OnMessage += OnMessage;
         socket.OnClose += OnClose;
         socket.OnError += OnError;
+
+        // Handlers are attached before the connect starts, so a refusal or the first message
+        // that comes at once is not missed.
+        socket.ConnectAsync();
     }
 
     private void OnError(object sender, ErrorEventArgs e){

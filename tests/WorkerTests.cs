@@ -1,24 +1,13 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using WebSocketSharp;
 using Xunit;
 
 public class WorkerTests
 {
-    public static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
     [Fact]
     public void DoWorkSendsItsDataOnItsSocket()
     {
-        int port = FreePort();
+        int port = Play.FreePort();
         var server = new GameServer();
         server.Start(port);
         var socket = new WebSocket("ws://127.0.0.1:" + port);
