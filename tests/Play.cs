@@ -82,6 +82,8 @@ public static class Play
     // a runner on the level with no server behind it, the race panel showing
     public static PlayerController Runner()
     {
+        server?.Stop();
+        server = null;
         Scenes.serverAddress = "ws://127.0.0.1:" + FreePort();
         Level();
         Until(() => Shown("connectionLostPanel"), "no server");

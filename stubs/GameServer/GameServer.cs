@@ -1,6 +1,7 @@
 // Stand-in for the game's server, not the server itself: it plays the race protocol that
 // NetworkManager speaks (lobby, sync, countdown, position updates, results) on 127.0.0.1.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -13,6 +14,7 @@ public class GameServer
 {
     public int players = 2, countdown = 3000, race = 60, tick = 100;
     readonly object gate = new object();
+    readonly BlockingCollection<Action<WebSocketSessionManager>> outbox = new BlockingCollection<Action<WebSocketSessionManager>>();
     WebSocketServer server;
     Game current = new Game();
     int lastUid;
@@ -55,17 +57,26 @@ public class GameServer
         server = new WebSocketServer("ws://127.0.0.1:" + port);
         server.AddWebSocketService<Session>("/", s => s.owner = this);
         server.Start();
+        new Thread(Deliver) { IsBackground = true }.Start();
     }
 
     public void Stop() => server.Stop();
 
-    // a connection that is already gone is passed over
-    void Send(Player to, object message) => Try(s => s.SendTo(JsonConvert.SerializeObject(message), to.id));
-
-    void Try(Action<WebSocketSessionManager> act)
+    // one thread sends everything in order, so that no lock of the game is held while the
+    // socket library takes its own; a connection that is already gone is passed over
+    void Send(Player to, object message)
     {
-        try { act(server.WebSocketServices["/"].Sessions); }
-        catch (InvalidOperationException) { }
+        string json = JsonConvert.SerializeObject(message);
+        outbox.Add(s => s.SendTo(json, to.id));
+    }
+
+    void Deliver()
+    {
+        foreach (var act in outbox.GetConsumingEnumerable())
+        {
+            try { act(server.WebSocketServices["/"].Sessions); }
+            catch (InvalidOperationException) { }
+        }
     }
 
     void Receive(string id, JObject message)
@@ -155,7 +166,7 @@ public class GameServer
         // the client shows results once its main thread has handled 10, so close a second later
         Thread.Sleep(1000);
         foreach (var p in racers)
-            Try(s => s.CloseSession(p.id));
+            outbox.Add(s => s.CloseSession(p.id));
     }
 
     void Leave(string id)
