@@ -160,11 +160,16 @@ public class NetworkTests
     public void RemoteRunnerWaitsForFourPositionsStopsShortAndDropsABacklog()
     {
         Play.Runner();
-        var prefab = Play.network.networkPlayerPrefab;
-        var remote = ((GameObject)Object.Instantiate(prefab, Vector3.zero, Quaternion.identity)).GetComponent<NetworkPlayerController>();
-        Play.Frames(1);
-        for (int x = 0; x < 3; x++)
-            remote.AddPositionUpdate(new Vector2(x, 0.5f), 0.1f);
+        NetworkPlayerController Remote(int positions)
+        {
+            var made = ((GameObject)Object.Instantiate(Play.network.networkPlayerPrefab, Vector3.zero, Quaternion.identity)).GetComponent<NetworkPlayerController>();
+            Play.Frames(1);
+            for (int x = 0; x < positions; x++)
+                made.AddPositionUpdate(new Vector2(x, 0.5f), 0.1f);
+            return made;
+        }
+
+        var remote = Remote(3);
         Play.Frames(10);
         Assert.Equal(0, remote.transform.position.x);
         remote.AddPositionUpdate(new Vector2(3, 0.5f), 0.1f);
@@ -173,10 +178,7 @@ public class NetworkTests
         Play.Frames(20);
         Assert.Equal(3, remote.transform.position.x);
 
-        var behind = ((GameObject)Object.Instantiate(prefab, Vector3.zero, Quaternion.identity)).GetComponent<NetworkPlayerController>();
-        Play.Frames(1);
-        for (int x = 0; x < 10; x++)
-            behind.AddPositionUpdate(new Vector2(x, 0.5f), 0.1f);
+        var behind = Remote(10);
         Play.Frames(11);
         Assert.Equal(6, behind.transform.position.x);
     }

@@ -61,7 +61,7 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center, extents;
+        public Vector3 extents;
     }
 
     public class Renderer : Component
@@ -74,7 +74,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.localScale;
-                return new Bounds { center = transform.position, extents = new Vector3(Mathf.Abs(s.x) / 2, Mathf.Abs(s.y) / 2, Mathf.Abs(s.z) / 2) };
+                return new Bounds { extents = new Vector3(Mathf.Abs(s.x) / 2, Mathf.Abs(s.y) / 2, Mathf.Abs(s.z) / 2) };
             }
         }
     }
@@ -94,7 +94,7 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float width, height;
+        public float width;
     }
 
     public class RectTransform : Component

@@ -37,7 +37,7 @@ namespace UnityEngine
         }
 
         // the scene builder runs with messages held back, then the scene wakes as a whole
-        public static void Build(Action builder)
+        static void Build(Action builder)
         {
             building = true;
             try { builder(); }
