@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 public class DoOnMainThread : MonoBehaviour
@@ -9,16 +10,17 @@ public class DoOnMainThread : MonoBehaviour
     /// Filled from websocket callbacks and drained in Update, so anything that touches Unity
     /// objects from a socket thread must go through here.
     /// </summary>
-    public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+    public static readonly ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
 
     public virtual void Update()
     {
         // Dispatch stuff to main thread
-        while (ExecuteOnMainThread.Count > 0)
+        Action action;
+        while (ExecuteOnMainThread.TryDequeue(out action))
         {
-            // Actions queued while draining are run in the same frame, because the loop checks
-            // Count again each pass.
-            ExecuteOnMainThread.Dequeue().Invoke();
+            // Actions queued while draining are run in the same frame, because the loop tries
+            // the queue again each pass.
+            action.Invoke();
         }
     }
 }

@@ -214,7 +214,7 @@ public class MultiBotCameraController : MonoBehaviour
             }
             else if (currentState == states.Cooldown)
             {
-                float duration = Mathf.Min(1, Time.time - startFollowingTime);
+                float duration = Mathf.Min(3, Time.time - startFollowingTime);
 
                 GetComponent<Camera>().orthographicSize = Mathf.Lerp(GetComponent<Camera>().orthographicSize, zoomStart, Time.deltaTime * 3);
                 transform.position = Vector3.Lerp(transform.position, new Vector3(player.transform.position.x, yStart, -10), Time.deltaTime * 3);

@@ -353,8 +353,10 @@ public class NetworkManager : MonoBehaviour
     private void EndGame(JSONObject obj){
         // Stopping here means no more position updates follow the end message.
         transmit = false;
+        // The state is set right away, so a close that comes before the queue is drained is
+        // still seen as the normal end of the race.
+        mainUI.gameState = MainUIController.GameState.FinishedGame;
         DoOnMainThread.ExecuteOnMainThread.Enqueue(() => {
-            mainUI.gameState = MainUIController.GameState.FinishedGame;
             mainUI.UpdateUIState();
             gameOverPanelController.ShowResults(obj);
         });

@@ -60,7 +60,6 @@ public class NetworkPlayerController : MonoBehaviour
                 from = positionBuffer[0];
                 to = positionBuffer[1];
                 firsttime = false;
-                positionBuffer.RemoveAt(0);
             }
         }
     }

@@ -110,15 +110,16 @@ public class NetworkTests
     {
         var bob = Play.Race(race: 2);
         bob.Send("{\"t\":2,\"x\":50,\"y\":0.5}");
-        Play.Until(() => Play.Shown("endOfGamePanel"), "results");
+        // the server closes right after the results, before a frame has handled them
+        for (int i = 0; i < 500 && !Play.botSaw.Any(m => m.StartsWith("{\"t\":10,")); i++)
+            System.Threading.Thread.Sleep(10);
+        System.Threading.Thread.Sleep(500);
+        Play.Frames(1);
+        Assert.True(Play.Shown("endOfGamePanel") && !Play.Shown("connectionLostPanel"));
         var results = Object.FindObjectsOfType<GameOverPanelController>()[0].resultsText.text;
         Assert.StartsWith("Race Over!\nResults\n1: bob 50m\n2: ann ", results);
         Assert.Equal(0, Runners);
         Assert.False(Play.network.transmit);
-
-        // the server's close after the results changes nothing
-        Play.Wait(1500);
-        Assert.True(Play.Shown("endOfGamePanel") && !Play.Shown("connectionLostPanel"));
     }
 
     [Fact]

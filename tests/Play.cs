@@ -76,7 +76,7 @@ public static class Play
         Application.LoadLevel(1);
         // the unloaded level's socket reports its close to the new one
         Thread.Sleep(50);
-        DoOnMainThread.ExecuteOnMainThread.Clear();
+        while (DoOnMainThread.ExecuteOnMainThread.TryDequeue(out _)) { }
     }
 
     // a runner on the level with no server behind it, the race panel showing

@@ -163,8 +163,6 @@ public class GameServer
             foreach (var p in racers)
                 Send(p, new { t = 10, players = racers.Select(o => new { o.uid, o.name, o.mx }) });
         }
-        // the client shows results once its main thread has handled 10, so close a second later
-        Thread.Sleep(1000);
         foreach (var p in racers)
             outbox.Add(s => s.CloseSession(p.id));
     }
