@@ -174,22 +174,20 @@ public class MultiBotCameraController : MonoBehaviour
                 float zoomValue = zoomStart;
                 float zoomSpeed = Time.deltaTime * 4.5f;
 
-                // The zoom-out to 11 applies only after 1 s of following and when |vx| is above
-                // 10. Otherwise it eases back to the rest size.
+                // The zoom-out to zoomIn applies only after 1 s of following and when |vx| is
+                // above 10. Otherwise it eases back to the rest size.
                 if (duration > 1)
                 {
                     if (player.gameObject.GetComponent<Rigidbody2D>().velocity.x > 10 || player.gameObject.GetComponent<Rigidbody2D>().velocity.x < -10)
                     {
-                        zoomValue = 11;
+                        zoomValue = zoomIn;
                     }
                 }
 
-                float yValue = yStart;
-                
                 GetComponent<Camera>().orthographicSize = Mathf.Lerp(GetComponent<Camera>().orthographicSize, zoomValue, zoomSpeed);
                 // The camera leads the player by 3.5 units in the direction of horizontal motion.
                 // z becomes -zoomValue, so at rest it is -zoomStart, not -10.
-                transform.position = Vector3.Lerp(transform.position, new Vector3(player.position.x + 3.5f * dir, yValue, -zoomValue), zoomSpeed);
+                transform.position = Vector3.Lerp(transform.position, new Vector3(player.position.x + 3.5f * dir, yStart, -zoomValue), zoomSpeed);
 
                 Vector3 delta = player.transform.position - transform.position;
 
@@ -219,7 +217,6 @@ public class MultiBotCameraController : MonoBehaviour
                 GetComponent<Camera>().orthographicSize = Mathf.Lerp(GetComponent<Camera>().orthographicSize, zoomStart, Time.deltaTime * 3);
                 transform.position = Vector3.Lerp(transform.position, new Vector3(player.transform.position.x, yStart, -10), Time.deltaTime * 3);
 
-                float dir = player.gameObject.GetComponent<Rigidbody2D>().velocity.x >= 0 ? 1 : -1;
                 Vector3 delta = player.transform.position - transform.position;
 
                 // Speeding up past ±5 again resumes following.
