@@ -41,10 +41,9 @@ public class NetworkPlayerController : MonoBehaviour
     //add new position updates to the buffer
     public void AddPositionUpdate(Vector2 v, float playerrate)
     {
-        float a = playerrate;
         // The number of fixed steps per update. For example, a rate of 0.1 at a 0.02 fixed step
         // gives 5.
-        step_per_network_rate = Mathf.Round(a / Time.fixedDeltaTime);
+        step_per_network_rate = Mathf.Round(playerrate / Time.fixedDeltaTime);
         positionBuffer.Add(v);
         // Motion waits until 4 updates are buffered, trading some delay for smoother movement.
         if (positionBuffer.Count >= bufferLength)
@@ -103,8 +102,6 @@ public class NetworkPlayerController : MonoBehaviour
             return;
         }
 
-        Vector2 lastposition = new Vector2(to.x,to.y);
-
         // Moves currentStep/steps of the way along the segment. For example, step 2 of 5 gives
         // 0.4. At step 0 the fraction is 0, which puts the runner on from.
         transform.position = Vector3.Lerp(from, to, 1 / (step_per_network_rate / currentStep));
@@ -122,7 +119,7 @@ public class NetworkPlayerController : MonoBehaviour
 
             // The next target is buffer index 2, so at least 3 entries are needed. With fewer,
             // motion stops until more arrive.
-            if (positionBuffer.Count < 2 || positionBuffer.Count < 3)
+            if (positionBuffer.Count < 3)
             {
                 lockedstate = true;
             }
