@@ -36,11 +36,11 @@ public class InGamePanelController : MonoBehaviour
   void Update()
   {
     // Throws until SpawnPlayer has set the static player.
-    float f = player.transform.position.x;
+    float playerX = player.transform.position.x;
     // Shows the furthest x reached, so moving backwards never lowers the distance.
-    if (furthestTravled < f)
+    if (furthestTravled < playerX)
     {
-      furthestTravled = f;
+      furthestTravled = playerX;
     }
     distanceText.text = furthestTravled.ToString("F0")+"m";
   }
@@ -53,22 +53,22 @@ public class InGamePanelController : MonoBehaviour
       float x = players [i].GetField ("x").n;
 
       float percentage = 0; //float from 0 to 100
-      float x2 = 0; //right co-ord of the marker
+      float markerX = 0; //right co-ord of the marker
       // A player still at x 0 keeps their marker where it was.
       if (x != 0)
       {
         percentage = x / lengthOfLevel * 100;
         // Maps level x onto the bar. For example, x 50 on a level of 200 with a bar 400 wide gives
         // 25 percent, which is 100 units from the left edge.
-        x2 = lengthOfProgressBar * percentage / 100;
+        markerX = lengthOfProgressBar * percentage / 100;
         if (players [i].GetField ("uid").str == TrollFaceData.uid)
         {
-          playerMarker.localPosition = new Vector3 (leftXOfProgresBar + (x2 + 5), 0, 0);
+          playerMarker.localPosition = new Vector3 (leftXOfProgresBar + (markerX + 5), 0, 0);
         } else
         {
           // Markers are picked by index in the server list, so the list must not be longer than
           // playerMarkers.
-          playerMarkers [i].transform.localPosition = new Vector3 (leftXOfProgresBar + (x2 + 5), 0, 0);
+          playerMarkers [i].transform.localPosition = new Vector3 (leftXOfProgresBar + (markerX + 5), 0, 0);
         }
       }
     }
