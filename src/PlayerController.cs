@@ -138,7 +138,7 @@ public class PlayerController : MonoBehaviour {
 	void OnDrawGizmos()
 	{
 		Gizmos.color = Color.white;
-		// Draws the same circles as the ground check; keep radius and offsets matching line 42.
+		// Draws the same circles as the ground check; keep radius and offsets matching Update.
 		Gizmos.DrawWireSphere(new Vector2(transform.position.x - leftDistance, transform.position.y - groundDistance), 0.3f);
 
 		Gizmos.color = Color.blue;
